@@ -1,0 +1,52 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using Aspose.Pdf;
+using Sentry;
+
+namespace PdfSplitter
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            // Initialized before anything else, so errors during startup can also be reported.
+            SentrySdk.Init(o =>
+            {
+                o.Dsn = "YOUR_SENTRY_DSN";
+                o.Debug = true;
+                o.AttachStacktrace = true;
+                o.TracesSampleRate = 1.0;
+            });
+            
+            // Exceptions are rethrown rather than routed to ThreadException, so the handler below
+            // is not called for UI-thread exceptions.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.ThreadException += ApplicationThreadException;
+            var license = new License();
+            // The Aspose license is loaded before any form is created, ahead of any PDF work.
+            license.SetLicense("PdfSplitter.Aspose.Pdf.lic");
+            license.Embedded = true;
+
+            StandardForm form = new StandardForm();
+            Presenter presenter = new Presenter(form);
+            presenter.Start();
+            
+            Application.Run(form);
+        }
+
+        private static void ApplicationThreadException(object sender, ThreadExceptionEventArgs e)
+        {
+            SentrySdk.CaptureException(e.Exception);
+            // Shows the full exception text, including its stack trace, to the user after
+            // reporting it.
+            MessageBox.Show("Fatal Error." + (e.Exception != null ? " " + e.Exception + "" : ""), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+    }
+}
