@@ -17,7 +17,8 @@ namespace PdfSplitter
             // Initialized before anything else, so errors during startup can also be reported.
             SentrySdk.Init(o =>
             {
-                o.Dsn = "YOUR_SENTRY_DSN";
+                // The DSN is the SENTRY_DSN setting; an empty one turns Sentry off.
+                o.Dsn = Environment.GetEnvironmentVariable("SENTRY_DSN") ?? "";
                 o.Debug = true;
                 o.AttachStacktrace = true;
                 o.TracesSampleRate = 1.0;
@@ -33,6 +34,26 @@ namespace PdfSplitter
             // The Aspose license is loaded before any form is created, ahead of any PDF work.
             license.SetLicense("PdfSplitter.Aspose.Pdf.lic");
             license.Embedded = true;
+
+            // Without a genuine licence the user is asked to re-verify; anything but OK ends the
+            // program. The second check reads the edition before the window opens.
+            try
+            {
+                LicenseManager.Validate();
+            }
+            catch
+            {
+                using (var reVerify = new ReVerifyNow())
+                {
+                    if (reVerify.ShowDialog() != DialogResult.OK)
+                    {
+                        //app cannot be started
+                        Environment.Exit(1);
+                    }
+                }
+
+                LicenseManager.Validate();
+            }
 
             StandardForm form = new StandardForm();
             Presenter presenter = new Presenter(form);
