@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.ExceptionServices;
 
 namespace AsyncEngine
 {
@@ -15,7 +16,7 @@ namespace AsyncEngine
 
 	/// <summary>
 	/// Runs work on a BackgroundWorker, then completed on the starting thread's context, whether or
-	/// not work threw.
+	/// not work threw; an exception of work is then rethrown there.
 	/// </summary>
 	public class BackgroundWorkerAsyncExecutor
 	{
@@ -27,6 +28,10 @@ namespace AsyncEngine
 			{
 				worker.Dispose();
 				completed();
+				if (e.Error != null)
+				{
+					ExceptionDispatchInfo.Capture(e.Error).Throw();
+				}
 			};
 			worker.RunWorkerAsync();
 		}

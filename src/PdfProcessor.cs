@@ -124,38 +124,41 @@ namespace PdfSplitter
 			}
 
 			var opened = new List<Document>();
-			// Any exception ends the merge with the result built so far. MergePath is set only
+			// Any exception ends the merge and is passed on to the caller. MergePath is set only
 			// after every file is concatenated.
 			try
 			{
 				var i = 0;
 				var mergeEditor = new PdfFileEditor();
-				var master = new Document();
-				// Pages starts with 0, then gets one count per file. Files of 3 and 5 pages give
-				// [0, 3, 5] and TotalPages 8.
-				r.Pages.Add(0);
-				while (i < files.Length)
+				using (var master = new Document())
 				{
-					// This uses integer division, so three files report 0, 33 and 66.
-					reportProgress(new AsyncEngine.ProgressDetails { Message = string.Format("Processing file {0}", files[i]), Percentage = i * 100 / files.Length });
-					opened.Add(CreateReader(files[i]));
+					// Pages starts with 0, then gets one count per file. Files of 3 and 5 pages give
+					// [0, 3, 5] and TotalPages 8.
+					r.Pages.Add(0);
+					while (i < files.Length)
+					{
+						// This uses integer division, so three files report 0, 33 and 66.
+						reportProgress(new AsyncEngine.ProgressDetails { Message = string.Format("Processing file {0}", files[i]), Percentage = i * 100 / files.Length });
+						opened.Add(CreateReader(files[i]));
 
-					var open = opened.Last();
-					mergeEditor.Concatenate(new[] { open }, master);
+						var open = opened.Last();
+						mergeEditor.Concatenate(new[] { open }, master);
 
-					r.TotalPages += open.Pages.Count;
-					i++;
-					r.Pages.Add(open.Pages.Count);
+						r.TotalPages += open.Pages.Count;
+						i++;
+						r.Pages.Add(open.Pages.Count);
 
+					}
+
+					destination = string.Format(destination, r.TotalPages);
+					r.MergePath = destination;
+					master.Save(destination, SaveFormat.Pdf);
+					return r;
 				}
-
-				destination = string.Format(destination, r.TotalPages);
-				r.MergePath = destination;
-				master.Save(destination, SaveFormat.Pdf);
-				return r;
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			finally
 			{

@@ -53,8 +53,8 @@ namespace PdfSplitter
                     if (PdfProcessor.NeedsPassword(fileName, ""))
                     {
                         string password = view.GetPassword(fileName);
-                        // A cancelled or empty password prompt leaves the selection unchanged.
-                        if (string.IsNullOrEmpty(password))
+                        // A cancelled, empty or wrong password leaves the selection unchanged.
+                        if (string.IsNullOrEmpty(password) || PdfProcessor.NeedsPassword(fileName, password))
                         {
                             return;
                         }
@@ -98,10 +98,10 @@ namespace PdfSplitter
                         if (string.IsNullOrEmpty(matchingPassword))
                         {
                             string newPassword = view.GetPassword(file);
-                            if (string.IsNullOrEmpty(newPassword))
+                            if (string.IsNullOrEmpty(newPassword) || PdfProcessor.NeedsPassword(file, newPassword))
                             {
-                                // A file whose password prompt is cancelled is skipped while the
-                                // rest of the batch is still added.
+                                // A file whose password prompt is cancelled or answered wrongly is
+                                // skipped while the rest of the batch is still added.
                                 continue;
                             }
                             else
@@ -136,7 +136,7 @@ namespace PdfSplitter
 
             selectedFiles.RemoveAt(index);
             selectedFiles.Insert(index - 1, selected);
-            view.SetFiles(selectedFiles.Select(s => Path.GetFileNameWithoutExtension(s.Path)));
+            view.SetFiles(selectedFiles.Select(s => Path.GetFileName(s.Path)));
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace PdfSplitter
 
             selectedFiles.RemoveAt(index);
             selectedFiles.Insert(index + 1, selected);
-            view.SetFiles(selectedFiles.Select(s => Path.GetFileNameWithoutExtension(s.Path)));
+            view.SetFiles(selectedFiles.Select(s => Path.GetFileName(s.Path)));
         }
 
         public void RemoveAt(int index)

@@ -24,9 +24,9 @@ namespace PdfSplitter
                 o.TracesSampleRate = 1.0;
             });
             
-            // Exceptions are rethrown rather than routed to ThreadException, so the handler below
-            // is not called for UI-thread exceptions.
-            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+            // UI-thread exceptions are routed to ThreadException, so the handler below reports them
+            // and shows them to the user.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.ThreadException += ApplicationThreadException;

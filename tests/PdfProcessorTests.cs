@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Aspose.Pdf;
@@ -52,7 +53,7 @@ namespace PdfSplitter.Tests
 		}
 
 		[Fact]
-		public void Merge_JoinsProtectedAndPlainFilesInOrder()
+		public void Merge_JoinsProtectedAndPlainFilesInOrder_AndThrowsWhenASourceCannotBeOpened()
 		{
 			using (var test = new Licensed(LicenseManager.Edition.Pro))
 			{
@@ -67,6 +68,7 @@ namespace PdfSplitter.Tests
 				Assert.Equal(new[] { 0, 3, 5 }, result.Pages);
 				Assert.Equal(8, result.TotalPages);
 				Assert.Equal(8, PageCount(test.Path("merged_8.pdf")));
+				Assert.ThrowsAny<Exception>(() => new PdfProcessor { ReportProgress = null }.Merge(new[] { files[1], new PdfFile(test.Path("missing.pdf"), null) }, test.Path("partial_{0}.pdf")));
 			}
 		}
 

@@ -95,7 +95,7 @@ namespace PdfSplitter.Tests
 		}
 
 		[Fact]
-		public void FilesChosen_Pro_TakesNewPdfs_AndAsksEachPasswordOnce()
+		public void FilesChosen_Pro_TakesNewPdfs_AsksEachPasswordOnce_AndSkipsAWrongOne()
 		{
 			using (var test = new Licensed(LicenseManager.Edition.Pro))
 			{
@@ -105,25 +105,29 @@ namespace PdfSplitter.Tests
 				var first = test.LetterPdf("first.pdf", "shared", 1);
 				var second = test.LetterPdf("second.pdf", "shared", 1);
 				var cancelled = test.LetterPdf("cancelled.pdf", "other", 1);
+				var wrong = test.LetterPdf("wrong.pdf", "other", 1);
 				view.PasswordAnswers.Enqueue("shared");
 				view.PasswordAnswers.Enqueue(null);
+				view.PasswordAnswers.Enqueue("wrong");
 
 				presenter.FilesChosen(new[] { plain, test.Path("notes.txt") });
-				presenter.FilesChosen(new[] { plain, first, cancelled, second });
+				presenter.FilesChosen(new[] { plain, first, cancelled, wrong, second });
 
-				Assert.Equal(new[] { first, cancelled }, view.PasswordsAsked);
+				Assert.Equal(new[] { first, cancelled, wrong }, view.PasswordsAsked);
 				Assert.Equal(new[] { "plain.pdf", "first.pdf", "second.pdf" }, view.Files);
 			}
 		}
 
 		[Fact]
-		public void FilesChosen_Basic_TakesTheFirstPdfOnly()
+		public void FilesChosen_Basic_TakesTheFirstPdfOnly_AndNotOneWithAWrongPassword()
 		{
 			using (var test = new Licensed(LicenseManager.Edition.Basic))
 			{
 				var view = new RecordingView();
 				var presenter = new Presenter(view);
+				view.PasswordAnswers.Enqueue("wrong");
 
+				presenter.FilesChosen(new[] { test.LetterPdf("locked.pdf", "secret", 1) });
 				presenter.FilesChosen(new[] { test.Path("notes.txt"), test.LetterPdf("a.pdf", null, 1), test.LetterPdf("b.pdf", null, 1) });
 				presenter.FilesChosen(new[] { test.Path("b.pdf") });
 
