@@ -168,8 +168,6 @@ namespace PdfSplitter
 					d.Dispose();
 				}
 			}
-
-			return r;
 		}
 
 		private static void ExtractPages(PdfFile sourcePdfPath, string outputPdfPath, IEnumerable<int> pagesToExtract)
