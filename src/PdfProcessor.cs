@@ -61,14 +61,14 @@ namespace PdfSplitter
 					// This holds the larger side, so a landscape page sorts like the same page
 					// upright. For example, 1008 x 612 gives 1008, which is above 828, so the page
 					// is legal.
-					var smallest = rec.Height;
+					var largest = rec.Height;
 
-					if (rec.Width > smallest)
+					if (rec.Width > largest)
 					{
-						smallest = rec.Width;
+						largest = rec.Width;
 					}
 
-					if (smallest <= Limit)
+					if (largest <= Limit)
 					{
 						letterPages.Add(i);
 						continue;
@@ -156,10 +156,6 @@ namespace PdfSplitter
 					return r;
 				}
 			}
-			catch (Exception)
-			{
-				throw;
-			}
 			finally
 			{
 				// Sources stay open until after the merged document is saved.
@@ -170,16 +166,16 @@ namespace PdfSplitter
 			}
 		}
 
-		private static void ExtractPages(PdfFile sourcePdfPath, string outputPdfPath, IEnumerable<int> pagesToExtract)
+		private static void ExtractPages(PdfFile sourcePdf, string outputPdfPath, IEnumerable<int> pagesToExtract)
 		{
 			// The source is still open for reading while the output is written, so one path cannot
 			// be both.
-			if (sourcePdfPath.Path == outputPdfPath)
+			if (sourcePdf.Path == outputPdfPath)
 			{
 				throw new Exception("For Extracting PDFs the source and output cannot be the same -- use Delete and inverse your range");
 			}
 
-			using (var reader = CreateReader(sourcePdfPath))
+			using (var reader = CreateReader(sourcePdf))
 			using (var writer = new Document())
 			{
 				foreach (var page in pagesToExtract)
