@@ -356,8 +356,7 @@ namespace PdfSplitter
 
         public static string GetMergeOutput(string destination)
         {
-            destination = Path.Combine(Path.GetDirectoryName(destination), Path.GetFileNameWithoutExtension(destination) + "_{0}_MERGED_pages.pdf");
-            return destination;
+            return Path.Combine(Path.GetDirectoryName(destination), Path.GetFileNameWithoutExtension(destination) + "_{0}_MERGED_pages.pdf");
         }
 
         public static string GetStackingReportOutput(string file)

@@ -67,7 +67,7 @@ namespace PdfSplitter
             SentrySdk.CaptureException(e.Exception);
             // Shows the full exception text, including its stack trace, to the user after
             // reporting it.
-            MessageBox.Show("Fatal Error." + (e.Exception != null ? " " + e.Exception + "" : ""), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show("Fatal Error." + (e.Exception != null ? " " + e.Exception : ""), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 }
